@@ -1,5 +1,4 @@
 using Android.App;
-using Android.Content.PM;
 using Android.Runtime;
 
 namespace Beldetro;

@@ -1,8 +1,6 @@
 using CommunityToolkit.Mvvm.Messaging;
-using Beldetro.DB;
 using Beldetro.Pages;
 using Beldetro.Services;
-using Beldetro.Utils;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
