@@ -1,0 +1,43 @@
+using Beldetro.Database;
+using Beldetro.Device;
+using Beldetro.Models;
+using SQLite;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Beldetro.Tests;
+
+/// <summary>
+/// Each test gets its own data folder: the database, and the device's preferences beside it.
+/// </summary>
+public abstract class TestApp
+{
+    protected TestApp()
+    {
+        App.dbPath = Path.Combine(Directory.CreateTempSubdirectory("beldetro-").FullName, "beldetro.db3");
+    }
+
+    protected static async Task<SQLiteAsyncConnection> OpenDatabaseAsync()
+    {
+        await new LocalDatabase(App.dbPath).InitializeAsync();
+        return new SQLiteAsyncConnection(App.dbPath);
+    }
+
+    /// <summary>Runs the device on these lines; first, if given, is the test's own call once the app has started.</summary>
+    protected static string Phone(string script, Func<Task>? first = null)
+    {
+        var screen = new StringWriter();
+        new Phone(new StringReader(script), screen).Run(first);
+        return screen.ToString();
+    }
+
+    protected static readonly CatalogResponse Catalog = new()
+    {
+        anoteres = [new() { id = 1, onoma = "Ποτά" }, new() { id = 2, onoma = "Φαγητά" }],
+        katigories = [new() { id = 10, anoteri_id = 1, onoma = "Καφέδες" }, new() { id = 11, anoteri_id = 1, onoma = "Αναψυκτικά" },
+            new() { id = 20, anoteri_id = 2, onoma = "Τοστ" }],
+        menuitems = [new() { id = 100, katigoria_id = 10, kod = 12, onoma = "Φρέντο", timi = "3.50" },
+            new() { id = 101, katigoria_id = 11, kod = 30, onoma = "Πορτοκαλάδα", timi = "2.00" },
+            new() { id = 102, katigoria_id = 20, kod = 40, onoma = "Τοστ Γαλοπούλα", timi = "2.50" }],
+    };
+}
