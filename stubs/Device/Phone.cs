@@ -19,17 +19,25 @@ public sealed class Phone(TextReader input, TextWriter output)
     /// <summary>Starts the app, then shows each screen and acts on each line until input ends.</summary>
     public void Run(Func<Task>? first = null)
     {
-        Start();
-        if (first is not null)
-            Do(first);
+        var caller = SynchronizationContext.Current;
+        try
+        {
+            Start();
+            if (first is not null)
+                Do(first);
 
-        string? line;
-        while (Show() && (line = input.ReadLine()) is not null)
-            Act(line.Trim());
+            string? line;
+            while (Show() && (line = input.ReadLine()) is not null)
+                Act(line.Trim());
+        }
+        finally
+        {
+            SynchronizationContext.SetSynchronizationContext(caller);
+        }
     }
 
     /// <summary>Does what Android and the MAUI platform do between process start and the first screen.</summary>
-    public void Start()
+    void Start()
     {
         SynchronizationContext.SetSynchronizationContext(looper);
         Looper.Current = looper;
@@ -62,7 +70,7 @@ public sealed class Phone(TextReader input, TextWriter output)
     }
 
     /// <summary>Runs work on the UI thread, as the app's own code would, and waits for all it starts.</summary>
-    public void Do(Func<Task> work)
+    void Do(Func<Task> work)
     {
         looper.Post(async _ => await work(), null);
         looper.RunUntilIdle();
@@ -154,8 +162,15 @@ public sealed class Phone(TextReader input, TextWriter output)
         }
 
         if (element is not SwipeView and not CollectionView)
-            foreach (var child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>())
-                lines.AddRange(Render(child).Select(l => element is Layout or Page or ScrollView ? l : "  " + l));
+        {
+            var children = ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().ToList();
+            // A row of labels reads as one line.
+            if (element is HorizontalStackLayout && children.All(c => c is Label))
+                lines.Add(string.Concat(children.SelectMany(Render)));
+            else
+                foreach (var child in children)
+                    lines.AddRange(Render(child).Select(l => element is Layout or Page or ScrollView ? l : "  " + l));
+        }
 
         if (element is Frame { BackgroundColor: { } colour } && lines.Count > 0)
             lines[0] += $"  ■{colour.ToArgbHex()}";
