@@ -16,6 +16,12 @@ public static class AppSettings
     const string DeviceIdKey = "DeviceId";
     public static int Pelatis_id = 1;
 
+    /// <summary>
+    /// The backend's API address; the environment variable BELDETRO_API_URL points it elsewhere.
+    /// </summary>
+    public static string ApiUrl =>
+        Environment.GetEnvironmentVariable("BELDETRO_API_URL") ?? "https://backend.example/api/";
+
     public static bool IsDeviceRegistered
     {
         get => Preferences.Get(RegisteredKey, false);
@@ -83,7 +89,7 @@ public static class AppSettings
             var client = new HttpClient();
 
             var response = await client.PostAsync(
-                "https://backend.example/api/registerDevice.php",
+                ApiUrl + "registerDevice.php",
                 content
             );
 
@@ -138,7 +144,7 @@ public static class AppSettings
             var client = new HttpClient();
 
             var response = await client.PostAsync(
-                "https://backend.example/api/logoutDevice.php",
+                ApiUrl + "logoutDevice.php",
                 content
             );
 

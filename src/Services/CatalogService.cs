@@ -22,7 +22,7 @@ public class CatalogService
     /// </summary>
     public async Task<CatalogResponse?> GetCatalogAsync()
     {
-        string url = "https://backend.example/api/getCatalog.php";
+        string url = AppSettings.ApiUrl + "getCatalog.php";
 
         var response = await _httpClient.GetStringAsync(url);
         return JsonSerializer.Deserialize<CatalogResponse>(response);
