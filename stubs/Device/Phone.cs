@@ -2,7 +2,7 @@
 // start, then the window), shows the current page as text and takes taps, typing, the back key and
 // the answers to alerts and prompts as lines. It is not a renderer: nothing is laid out or drawn.
 
-using System.Collections;
+using System.Globalization;
 using Android.Runtime;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Dispatching;
@@ -20,8 +20,11 @@ public sealed class Phone(TextReader input, TextWriter output)
     public void Run(Func<Task>? first = null)
     {
         var caller = SynchronizationContext.Current;
+        var callerCulture = CultureInfo.CurrentCulture;
         try
         {
+            // The café's phone is set to Greek, as the app's UI is.
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("el-GR");
             Start();
             if (first is not null)
                 Do(first);
@@ -33,6 +36,7 @@ public sealed class Phone(TextReader input, TextWriter output)
         finally
         {
             SynchronizationContext.SetSynchronizationContext(caller);
+            CultureInfo.CurrentCulture = callerCulture;
         }
     }
 
