@@ -12,5 +12,6 @@ public class AppShell : Shell
         Routing.RegisterRoute(nameof(Trapezi_Page), typeof(Trapezi_Page));
         Routing.RegisterRoute(nameof(TrapeziPayPage), typeof(TrapeziPayPage));
         Routing.RegisterRoute(nameof(Day_Page), typeof(Day_Page));
+        Routing.RegisterRoute(nameof(TrapeziOrderPage), typeof(TrapeziOrderPage));
     }
 }

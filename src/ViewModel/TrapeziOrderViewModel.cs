@@ -88,6 +88,7 @@ namespace Beldetro.ViewModel
 
             KodOnoma = menuItem.KodOnoma;
             KodError = string.Empty;
+            OnPropertyChanged(nameof(KodError));
 
             // If timi does not parse, the line is added with price 0.
             decimal parsedPrice = 0;
@@ -110,6 +111,7 @@ namespace Beldetro.ViewModel
             KodInput = string.Empty;
             OnPropertyChanged(nameof(KodInput));
             QuantityInput = "1";
+            OnPropertyChanged(nameof(QuantityInput));
         }
 
         private void DeleteOrder(OrderItem item) => TempOrders.Remove(item);
@@ -203,6 +205,7 @@ namespace Beldetro.ViewModel
 
             KodOnoma = menuItem.KodOnoma;
             OnPropertyChanged(nameof(KodOnoma));
+            OnPropertyChanged(nameof(KodError));
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -23,6 +23,27 @@ public abstract class TestApp
         return new SQLiteAsyncConnection(App.dbPath);
     }
 
+    /// <summary>A table of today, number 5, with these lines, and the test catalog stored.</summary>
+    protected static async Task<int> SeedTableAsync(params OrderItem[] lines)
+    {
+        var db = await OpenDatabaseAsync();
+        await new LocalDatabase(App.dbPath).SaveCatalogAsync(Catalog);
+        var trapezi = new Trapezi { Name = "5", SessionNumber = 1, CreatedDate = DateTime.Now };
+        await db.InsertAsync(trapezi);
+        foreach (var line in lines)
+        {
+            line.TrapeziId = trapezi.Id;
+            await db.InsertAsync(line);
+        }
+        return trapezi.Id;
+    }
+
+    protected static OrderItem Line(int kod, decimal price, int quantity, int paid = 0) =>
+        new() { Kod = kod, Onoma = kod == 12 ? "Φρέντο" : "Πορτοκαλάδα", Price = price, Quantity = quantity, PaidQuantity = paid };
+
+    /// <summary>What the device showed, one entry a screen, each from its title on.</summary>
+    protected static string[] Screens(string shown) => shown.Split("=== ")[1..];
+
     /// <summary>Runs the device on these lines; first, if given, is the test's own call once the app has started.</summary>
     protected static string Phone(string script, Func<Task>? first = null)
     {
