@@ -46,6 +46,7 @@ public sealed class Phone(TextReader input, TextWriter output)
         SynchronizationContext.SetSynchronizationContext(looper);
         Looper.Current = looper;
         DispatcherProvider.SetCurrent(looper);
+        DependencyService.RegisterSingleton<IFontNamedSizeService>(new NamedSizes());
         Essentials.Install(Path.Combine(Path.GetDirectoryName(App.dbPath)!, "preferences.json"));
 
         var platformApp = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);

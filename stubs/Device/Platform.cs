@@ -50,7 +50,7 @@ sealed class Looper : SynchronizationContext, IDispatcher, IDispatcherProvider
         var limit = DateTime.UtcNow.AddSeconds(60);
         while (DateTime.UtcNow < limit)
         {
-            if (queue.TryTake(out var work, operations > 0 ? 1000 : 100))
+            if (queue.TryTake(out var work, operations > 0 ? 1000 : 250))
                 work.Callback(work.State);
             else if (operations <= 0)
                 return;
@@ -117,4 +117,19 @@ sealed class DeviceServices(IServiceProvider app, Func<Page, AlertArguments, Tas
 
     public object GetRequiredKeyedService(Type serviceType, object? serviceKey) =>
         GetKeyedService(serviceType, serviceKey) ?? throw new InvalidOperationException($"No service for {serviceType} '{serviceKey}'.");
+}
+
+/// <summary>The sizes, in points, that a phone gives named font sizes; nothing is drawn with them here.</summary>
+sealed class NamedSizes : IFontNamedSizeService
+{
+    public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+    {
+        NamedSize.Micro => 10,
+        NamedSize.Small => 14,
+        NamedSize.Medium => 18,
+        NamedSize.Large => 22,
+        NamedSize.Body => 16,
+        NamedSize.Title => 24,
+        _ => 14,
+    };
 }
