@@ -75,7 +75,7 @@ namespace Beldetro.ViewModels
 
             // Load related payments
             var payments = (await db.Table<PaymentRecord>().ToListAsync())
-                    .Where(p => p.Timestamp.Date == targetDate.Date)
+                    .Where(p => p.Timestamp >= businessStart && p.Timestamp < businessEnd)
                     .OrderBy(p => p.Timestamp)
                     .ToList();
 
