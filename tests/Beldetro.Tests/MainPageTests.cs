@@ -1,5 +1,3 @@
-using System.Diagnostics;
-
 namespace Beldetro.Tests;
 
 public class MainPageTests : TestApp
@@ -43,20 +41,25 @@ public class MainPageTests : TestApp
     [Fact]
     public void ExitEndsTheProcess()
     {
-        var start = new ProcessStartInfo("dotnet", [typeof(Device.Phone).Assembly.Location])
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            Environment = { ["XDG_DATA_HOME"] = Path.GetDirectoryName(App.dbPath) },
-        };
-        using var device = Process.Start(start)!;
-        device.StandardInput.Write("5\n6\nOK\n");
-        device.StandardInput.Close();
-        var screen = device.StandardOutput.ReadToEnd();
+        var (screen, exitCode) = PhoneProcess("5\n6\nOK\n");
 
-        Assert.True(device.WaitForExit(60_000));
         Assert.Contains("[5] 🚪 Έξοδος", screen);
         Assert.DoesNotContain("Βοήθεια ---", screen);
-        Assert.NotEqual(0, device.ExitCode);
+        Assert.NotEqual(0, exitCode);
+    }
+
+    [Fact]
+    public async Task DeleteAllRemovesTheDatabaseAndEndsTheProcess()
+    {
+        await SeedTableAsync(Line(12, 3.5m, 1));
+        SQLite.SQLiteAsyncConnection.ResetPool();
+
+        var (screen, exitCode) = PhoneProcess("4\n4\nΝαι, διαγραφή\nOK\n");
+
+        Assert.Contains("--- ✅ Επιτυχία ---\nΗ βάση διαγράφηκε!", screen);
+        Assert.NotEqual(0, exitCode);
+        Assert.False(File.Exists(App.dbPath));
+        var next = Screens(Phone("4\n5\n"));
+        Assert.EndsWith("Έλεγχος Βάσης ===\nΤραπέζια\nΠαραγγελίες\nΠληρωμές\n\n", next[2]);
     }
 }

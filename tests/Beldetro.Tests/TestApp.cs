@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Beldetro.Database;
 using Beldetro.Device;
 using Beldetro.Models;
@@ -50,6 +51,23 @@ public abstract class TestApp
         var screen = new StringWriter();
         new Phone(new StringReader(script), screen).Run(first);
         return screen.ToString();
+    }
+
+    /// <summary>Runs the device as a process of its own, on this test's data, for what ends the process.</summary>
+    protected static (string Screen, int ExitCode) PhoneProcess(string script)
+    {
+        var start = new ProcessStartInfo("dotnet", [typeof(Phone).Assembly.Location])
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            Environment = { ["XDG_DATA_HOME"] = Path.GetDirectoryName(App.dbPath) },
+        };
+        using var device = Process.Start(start)!;
+        device.StandardInput.Write(script);
+        device.StandardInput.Close();
+        var screen = device.StandardOutput.ReadToEnd();
+        Assert.True(device.WaitForExit(60_000));
+        return (screen, device.ExitCode);
     }
 
     protected static readonly CatalogResponse Catalog = new()
