@@ -7,18 +7,6 @@ namespace Beldetro.Tests;
 
 public class ReportTests : TestApp
 {
-    static async Task<Trapezi> AddTableAsync(SQLiteAsyncConnection db, string name, DateTime created, params OrderItem[] lines)
-    {
-        var trapezi = new Trapezi { Name = name, SessionNumber = 1, CreatedDate = created };
-        await db.InsertAsync(trapezi);
-        foreach (var line in lines)
-        {
-            line.TrapeziId = trapezi.Id;
-            await db.InsertAsync(line);
-        }
-        return trapezi;
-    }
-
     [Fact]
     public async Task DayReportOpensADayAndItsTablesAndDeletesIt()
     {

@@ -11,9 +11,8 @@ public class TablesTests : TestApp
         await SeedTableAsync(Line(12, 3.5m, 2, paid: 2));
         var db = await OpenDatabaseAsync();
         var (start, _) = App.GetBusinessDayRange(DateTime.Now);
-        await db.InsertAsync(new Trapezi { Name = "7", SessionNumber = 1, CreatedDate = DateTime.Now });
-        await db.InsertAsync(new OrderItem { TrapeziId = 2, Kod = 30, Onoma = "Πορτοκαλάδα", Price = 2m, Quantity = 1 });
-        await db.InsertAsync(new Trapezi { Name = "9", SessionNumber = 1, CreatedDate = start.AddHours(-1) });
+        await AddTableAsync(db, "7", DateTime.Now, Line(30, 2m, 1));
+        await AddTableAsync(db, "9", start.AddHours(-1));
 
         var screens = Screens(Phone("1 abc\n2\n1 7\n1 5\nback\n1 8\n",
             () => Shell.Current.Navigation.PushAsync(new TrapeziaPage())));

@@ -29,14 +29,19 @@ public abstract class TestApp
     {
         var db = await OpenDatabaseAsync();
         await new LocalDatabase(App.dbPath).SaveCatalogAsync(Catalog);
-        var trapezi = new Trapezi { Name = "5", SessionNumber = 1, CreatedDate = DateTime.Now };
+        return (await AddTableAsync(db, "5", DateTime.Now, lines)).Id;
+    }
+
+    protected static async Task<Trapezi> AddTableAsync(SQLiteAsyncConnection db, string name, DateTime created, params OrderItem[] lines)
+    {
+        var trapezi = new Trapezi { Name = name, SessionNumber = 1, CreatedDate = created };
         await db.InsertAsync(trapezi);
         foreach (var line in lines)
         {
             line.TrapeziId = trapezi.Id;
             await db.InsertAsync(line);
         }
-        return trapezi.Id;
+        return trapezi;
     }
 
     protected static OrderItem Line(int kod, decimal price, int quantity, int paid = 0) =>
