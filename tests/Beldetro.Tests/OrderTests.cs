@@ -17,9 +17,11 @@ public class OrderTests : TestApp
         Assert.StartsWith("Παραγγελία Τραπεζιού ===", screens[1]);
         Assert.Contains("✎ Κωδικός προϊόντος: 12  ■#F0F0F0\n  12 - Φρέντο\n", screens[2]);
         Assert.Contains("Ο κωδικός δεν αντιστοιχεί σε προϊόν.", screens[5]);
+        Assert.DoesNotContain("Ο κωδικός δεν αντιστοιχεί σε προϊόν.", screens[6]);
         Assert.Contains("Μη έγκυρα δεδομένα.", screens[8]);
         Assert.DoesNotContain(" Χ [", screens[8]);
         Assert.Contains("• 2 Χ [12] Φρέντο (3,50 €) = 7,00 €", screens[10]);
+        Assert.Contains("✎ Ποσότητα: 1\n", screens[10]);
         Assert.Contains("• 1 Χ [30] Πορτοκαλάδα", screens[16]);
         Assert.DoesNotContain("Πορτοκαλάδα", screens[17]);
         Assert.Contains("Θέλεις να αλλάξεις την τιμή του 'Φρέντο' σε αρνητική;", screens[17]);
