@@ -11,11 +11,8 @@ namespace Microsoft.Maui
     {
         protected MauiApplication(IntPtr handle, JniHandleOwnership ownership)
         {
-            Current = this;
             IPlatformApplication.Current = this;
         }
-
-        public static MauiApplication Current { get; private set; } = null!;
 
         public IServiceProvider Services { get; private set; } = null!;
 
