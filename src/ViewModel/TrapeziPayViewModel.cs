@@ -98,10 +98,13 @@ namespace Beldetro.ViewModel
                     maxLength: 2,
                     keyboard: Keyboard.Numeric);
 
-                // Empty input keeps the default of one piece.
+                // Άκυρο returns null and adds nothing. Empty input keeps the default of one piece; a
+                // typed quantity may not exceed the pieces that other entries have not picked.
+                if (input == null)
+                    return;
                 if (string.IsNullOrWhiteSpace(input))
                     quantityToPay = 1;
-                else if (!int.TryParse(input, out quantityToPay) || quantityToPay <= 0 || quantityToPay > item.Remaining)
+                else if (!int.TryParse(input, out quantityToPay) || quantityToPay <= 0 || quantityToPay > item.AvailableToSelect)
                 {
                     await Shell.Current.DisplayAlert("Σφάλμα", "Μη έγκυρη ποσότητα.", "OK");
                     return;
@@ -153,6 +156,8 @@ namespace Beldetro.ViewModel
                 {
                     if (item != null && item.Remaining > 0)
                     {
+                        // The whole Remaining is now picked, so the item has nothing left to select.
+                        item.SelectedQuantity = item.Remaining;
                         var selection = new PaymentSelection
                         {
                             Item = item,
@@ -201,7 +206,8 @@ namespace Beldetro.ViewModel
                     var item = entry.Item;
                     int qty = entry.QuantityToPay;
 
-                    if (item == null || qty <= 0 || qty > item.Remaining)
+                    // The entries of one item together may not exceed its Remaining.
+                    if (item == null || qty <= 0 || SelectedPayments.Where(p => p.Item == item).Sum(p => p.QuantityToPay) > item.Remaining)
                     {
                         await Shell.Current.DisplayAlert("Σφάλμα", $"Μη έγκυρη ποσότητα για το είδος {item?.Onoma}.", "OK");
                         return;
@@ -308,12 +314,15 @@ namespace Beldetro.ViewModel
 
 
         /// <summary>
-        /// Unlike SelectForPaymentCommand, this leaves SelectedQuantity unchanged.
+        /// Like SelectForPaymentCommand, without its prompt: SelectedQuantity grows by the same
+        /// quantity, so either removal can give it back.
         /// </summary>
         public async Task AddToPaymentAsync(OrderItem item, int quantityToPay)
         {
-            if (item == null || quantityToPay <= 0 || quantityToPay > item.Remaining)
+            if (item == null || quantityToPay <= 0 || quantityToPay > item.AvailableToSelect)
                 return;
+
+            item.SelectedQuantity += quantityToPay;
 
             // Προσθήκη του PaymentSelection στην προς πληρωμή λίστα
             SelectedPayments.Add(new PaymentSelection
@@ -335,9 +344,9 @@ namespace Beldetro.ViewModel
 
 
         /// <summary>
-        /// Undoes a payment. It lowers PaidQuantity and saves it at once, whereas
-        /// RemovePaymentCommand only changes SelectedQuantity in memory. Any PaymentRecord already
-        /// written stays as it is.
+        /// A pending entry of SelectedPayments was never paid: it only leaves the list and gives
+        /// back its SelectedQuantity. Any other selection undoes a payment: PaidQuantity is lowered
+        /// and saved at once. Any PaymentRecord already written stays as it is.
         /// </summary>
         public async Task RemoveFromPaymentAsync(PaymentSelection selection)
         {
@@ -345,12 +354,16 @@ namespace Beldetro.ViewModel
                 return;
 
             var item = selection.Item;
+            bool pending = SelectedPayments.Contains(selection);
 
-            // Επιστρέφει την ποσότητα που είχε επιλεγεί για πληρωμή
-            item.PaidQuantity -= selection.QuantityToPay;
+            // Επιστρέφει την ποσότητα που είχε πληρωθεί
+            if (!pending)
+            {
+                item.PaidQuantity -= selection.QuantityToPay;
 
-            // Αποθηκεύει ενημερωμένο το OrderItem στη βάση
-            await db.UpdateAsync(item);
+                // Αποθηκεύει ενημερωμένο το OrderItem στη βάση
+                await db.UpdateAsync(item);
+            }
 
             // Αφαίρεσε από τη λίστα προς πληρωμή
             SelectedPayments.Remove(selection);
@@ -360,7 +373,8 @@ namespace Beldetro.ViewModel
                 OrderItems.Add(item);
 
             // Μειώνει την επιλεγμένη ποσότητα πληρωμής
-            item.SelectedQuantity -= selection.QuantityToPay;
+            if (pending)
+                item.SelectedQuantity -= selection.QuantityToPay;
 
             OnPropertyChanged(nameof(TotalToCollect));
         }
