@@ -61,10 +61,10 @@ namespace Beldetro.ViewModels
 
 
 
-                    // A payment counts only if its table belongs to the day and its Timestamp
-                    // falls inside the same range. A later payment for that table is not counted.
+                    // A payment counts on the day its table belongs to, even when it is made after
+                    // the day's end, as the unpaid total already counts its pieces as paid.
                     var paymentsInRange = allPayments
-                        .Where(p => trapeziIds.Contains(p.TrapeziId) && p.Timestamp >= start && p.Timestamp < end)
+                        .Where(p => trapeziIds.Contains(p.TrapeziId))
                         .ToList();
 
                     var totalPaid = paymentsInRange.Sum(p => p.Amount);

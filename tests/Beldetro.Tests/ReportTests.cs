@@ -40,11 +40,11 @@ public class ReportTests : TestApp
     }
 
     [Fact]
-    public async Task DaysGroupTablesByBusinessDayAndCountPaymentsInsideIt()
+    public async Task DaysGroupTablesByBusinessDayAndCountTheirPayments()
     {
         var db = await OpenDatabaseAsync();
         var evening = await AddTableAsync(db, "1", new DateTime(2026, 3, 12, 20, 0, 0), Line(12, 3.5m, 2, paid: 1));
-        var night = await AddTableAsync(db, "2", new DateTime(2026, 3, 13, 2, 0, 0), Line(30, 2m, 3));
+        var night = await AddTableAsync(db, "2", new DateTime(2026, 3, 13, 2, 0, 0), Line(30, 2m, 3, paid: 1));
         await AddTableAsync(db, "3", new DateTime(2026, 3, 13, 9, 0, 0), Line(30, 2m, 1));
         await db.InsertAsync(new PaymentRecord { TrapeziId = evening.Id, Amount = 3.5m, Timestamp = new DateTime(2026, 3, 13, 5, 0, 0) });
         await db.InsertAsync(new PaymentRecord { TrapeziId = night.Id, Amount = 2m, Timestamp = new DateTime(2026, 3, 13, 7, 0, 0) });
@@ -52,7 +52,7 @@ public class ReportTests : TestApp
         var vm = new DaysViewModel(db);
         await vm.LoadDaysAsync();
 
-        Assert.Equal([(new DateTime(2026, 3, 13), 0m, 2m), (new DateTime(2026, 3, 12), 3.5m, 9.5m)],
+        Assert.Equal([(new DateTime(2026, 3, 13), 0m, 2m), (new DateTime(2026, 3, 12), 5.5m, 7.5m)],
             vm.Days.Select(d => (d.Date, d.TotalPaid, d.TotalUnpaid)));
     }
 
