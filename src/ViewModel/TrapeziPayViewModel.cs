@@ -228,7 +228,7 @@ namespace Beldetro.ViewModel
                     await db.UpdateAsync(item);
 
                     // Example: 3 pieces at 2.50 add 7.50.
-                    totalAmount += (decimal)qty * item.Price;
+                    totalAmount += qty * item.Price;
                     trapeziId = item.TrapeziId;
                 }
 

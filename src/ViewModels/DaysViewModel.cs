@@ -75,7 +75,7 @@ namespace Beldetro.ViewModels
                     .ToList();
 
                 // Example: 4 ordered, 1 paid, at 3.00 each gives 9.00 unpaid.
-                var totalUnpaid = orders.Sum(o => (decimal)(o.Quantity - o.PaidQuantity) * o.Price);
+                var totalUnpaid = orders.Sum(o => (o.Quantity - o.PaidQuantity) * o.Price);
 
 
 
