@@ -41,7 +41,7 @@ namespace Beldetro.ViewModels
             // range found for that date is kept.
             var groupedByDate = allTrapezia
                 .Select(t => App.GetBusinessDayRange(t.CreatedDate))
-                .GroupBy(r => r.Item1.Date)
+                .GroupBy(r => r.start.Date)
                 .ToDictionary(g => g.Key, g => g.First());
 
 
