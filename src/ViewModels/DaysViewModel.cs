@@ -63,11 +63,11 @@ namespace Beldetro.ViewModels
 
                     // A payment counts on the day its table belongs to, even when it is made after
                     // the day's end, as the unpaid total already counts its pieces as paid.
-                    var paymentsInRange = allPayments
+                    var dayPayments = allPayments
                         .Where(p => trapeziIds.Contains(p.TrapeziId))
                         .ToList();
 
-                    var totalPaid = paymentsInRange.Sum(p => p.Amount);
+                    var totalPaid = dayPayments.Sum(p => p.Amount);
 
 
                 var orders = allOrders
