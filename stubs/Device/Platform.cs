@@ -42,8 +42,9 @@ sealed class Looper : SynchronizationContext, IDispatcher, IDispatcherProvider
     public override SynchronizationContext CreateCopy() => this;
 
     /// <summary>
-    /// Runs posted work until no async void work is in flight and nothing more has arrived for a
-    /// moment (a Task that nobody awaits is not counted, so its end is waited for that way).
+    /// Runs posted work until no async void work is in flight, no work waits for a pool thread and
+    /// nothing more has arrived for a moment (a Task that nobody awaits is not counted, so its end
+    /// is waited for that way).
     /// </summary>
     public void RunUntilIdle()
     {
@@ -52,7 +53,7 @@ sealed class Looper : SynchronizationContext, IDispatcher, IDispatcherProvider
         {
             if (queue.TryTake(out var work, operations > 0 ? 1000 : 250))
                 work.Callback(work.State);
-            else if (operations <= 0)
+            else if (operations <= 0 && ThreadPool.PendingWorkItemCount == 0)
                 return;
         }
         throw new TimeoutException("The app is still busy after a minute.");
